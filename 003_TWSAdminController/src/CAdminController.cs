@@ -1,0 +1,496 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO.Ports;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.ServiceProcess;
+using TWS_Constants;
+using TWS_Context;
+using TWS_Database;
+using TWS_Interfaces;
+using TWS_Logger;
+
+namespace TWS_AdminController
+{
+    public partial class CAdminController : IAdminController
+
+    {
+        #region Public Methods
+        public CResult<CConfigStandalone> SaveConfigStandalone(CConfigStandalone config)
+        {
+            CResult<CConfigStandalone> result = new CResult<CConfigStandalone>();
+            // Every failure in this method is a thrown exception: the explicit CTwsException
+            // checks, each ThrowIfError, and parse errors. The catch turns it into ErrorMessage on
+            // the returned result, so callers must check ErrorMessage instead of expecting an
+            // exception.
+            try
+            {
+                // All lookups and saves run under _lockObject, so two concurrent saves cannot both
+                // see "no company" or "no domain" and create duplicates. Reading back the result
+                // at the end happens outside the lock.
+                lock (_lockObject)
+                {
+                    // The self-contained PBX type selects its own variant. Every other PBX type
+                    // falls back to NeoTwsTelephony.
+                    InitDefaultData(config.PbxType == EPbxType.NeoTwsTelephonySelfContained ? ETwsVariant.NeoTwsTelephonySelfContained : ETwsVariant.NeoTwsTelephony);
+
+                    CCompany _company = null;
+                    CDomain domain = null;
+                    CPbxLink pbxLeftLink = null, pbxRightLink = null;
+                    CContact user;
+                    CDevice device;
+                    CDirectory pbxLdap, dbLDAP, dbManager;
+
+                    // A null array is treated as a lookup failure. An empty array means no company
+                    // exists yet, and one is created below.
+                    CCompany[] companies = GetCompanies();
+                    if (companies == null)
+                        throw new CTwsException("Erreur company SaveConfigStandalone");
+
+                    // Only the first company is used; any others are ignored by this setup.
+                    if (companies.Length > 0)
+                        _company = companies[0];
+
+                    if (_company == null)
+                    {
+                        _company = new CCompany();
+                        _company.Name = "Ixvaza";
+
+                        CResult<CCompany> resultCompany = SaveCompany(_company);
+                        resultCompany.ThrowIfError();
+
+                        _company = resultCompany.Result;
+                    }
+
+                    // The domain is resolved inside the chosen company. As with companies, null
+                    // aborts the save and empty creates a default domain.
+                    CDomain[] domains = GetDomainsByCompany(_company.Guid);
+                    if (domains == null)
+                        throw new CTwsException("Erreur domain SaveConfigStandalone");
+
+                    if (domains.Length > 0)
+                        domain = domains[0];
+
+                    if (domain == null)
+                    {
+                        domain = new CDomain();
+                        domain.Name = "Ixvaza";
+                        domain.CompanyGuid = _company.Guid;
+
+                        // The dialing plan values are passed when the domain is first created, and
+                        // they are written again below. That way an existing domain also picks up
+                        // the current config.
+                        CResult<CDomain> resultDomain = SaveDomain(domain, config.InternalLength, config.LocalCountryPrefix, config.ExternalPrefix, config.InternationalPrefix);
+                        resultDomain.ThrowIfError();
+
+                        domain = resultDomain.Result;
+                    }
+
+                    // The dialing plan is expected to exist for the domain, including one just
+                    // created above. If it is missing, the whole save fails.
+                    CDialingPlan dialingPlan = CContext.Controllers.DialingPlan.GetByDomain(domain.Guid);
+                    if (dialingPlan == null)
+                        throw new CTwsException("Erreur de DialingPlan");
+
+                    dialingPlan.InternalLength = config.InternalLength;
+                    dialingPlan.LocalCountryPrefix = config.LocalCountryPrefix;
+                    dialingPlan.ExternalPrefix = config.ExternalPrefix;
+                    dialingPlan.InternationalPrefix = config.InternationalPrefix;
+                    dialingPlan.DomainGuid = domain.Guid;
+                    // A null rule list keeps the rules already stored, so callers can change the
+                    // prefixes without resending the rules.
+                    if (config.DialingPlanRules != null)
+                        dialingPlan.DialingPlanRules = config.DialingPlanRules;
+
+                    CResult<CDialingPlan> _result = CContext.Controllers.DialingPlan.Save(dialingPlan);
+                    _result.ThrowIfError();
+                    dialingPlan = _result.Result;
+
+                    CPbxLink[] pbxLinks;
+                    // PBX links exist only for desk phones. In softphone mode both link variables
+                    // stay null, and no device link is set later.
+                    if (!config.IsSoftPhone)
+                    {
+                        pbxLinks = GetPbxLinksByDomain(domain.Guid);
+                        if (pbxLinks == null)
+                            throw new CTwsException("Erreur de PABxLinks");
+
+                        if (config.PbxType == EPbxType.NeoTwsTelephonySelfContained)
+                        {
+                            // The link on SiteGrappe "1" is reused when present and created
+                            // otherwise, so repeated saves update the same row. Only the
+                            // self-contained type has this second link.
+                            pbxRightLink = pbxLinks.FirstOrDefault(pbx => pbx.SiteGrappe == "1");
+                            if (pbxRightLink == null)
+                                pbxRightLink = new CPbxLink();
+
+                            pbxRightLink.Ip = config.PbxIp;
+                            pbxRightLink.Port = config.PbxPort;
+                            pbxRightLink.PbxType = config.PbxType;
+                            pbxRightLink.Protocol = config.PbxType == EPbxType.NeoTwsTelephonySelfContained ? EProtocol.CSTA : EProtocol.CTI;
+                            pbxRightLink.SiteGrappe = "1";
+                            pbxRightLink.Capacity = 250;
+                            pbxRightLink.Audit = 5000;
+                            pbxRightLink.PbxDomain = config.PbxDomain;
+                            pbxRightLink.DomainGuid = domain.Guid;
+
+                            CResult<CPbxLink> resultPbxLink = SavePbxLink(pbxRightLink);
+                            resultPbxLink.ThrowIfError();
+                            pbxRightLink = resultPbxLink.Result;
+                        }
+
+                        // The link on SiteGrappe "0" is always written for desk phones. It is
+                        // reused by the same lookup so a second save does not add another link.
+                        pbxLeftLink = pbxLinks.FirstOrDefault(pbx => pbx.SiteGrappe == "0");
+                        if (pbxLeftLink == null)
+                            pbxLeftLink = new CPbxLink();
+                        pbxLeftLink.Ip = config.PbxIp;
+
+                        // With the self-contained type, config.PbxPort goes to the "1" link, and
+                        // this link gets the fixed port 3211. Other types use config.PbxPort here.
+                        if (config.PbxType == EPbxType.NeoTwsTelephonySelfContained)
+                            pbxLeftLink.Port = 3211;
+                        else
+                            pbxLeftLink.Port = config.PbxPort;
+                        pbxLeftLink.PbxType = config.PbxType;
+                        pbxLeftLink.Protocol = EProtocol.CTI;
+                        // Only this link carries the PBX credentials; the "1" link is saved
+                        // without them.
+                        pbxLeftLink.Username = config.PbxUser;
+                        pbxLeftLink.Password = config.PbxPassword;
+                        pbxLeftLink.Capacity = 250;
+                        pbxLeftLink.Audit = 5000;
+                        pbxLeftLink.PbxDomain = config.PbxDomain;
+                        pbxLeftLink.DomainGuid = domain.Guid;
+
+                        CResult<CPbxLink> _resultPbxLink = SavePbxLink(pbxLeftLink);
+                        _resultPbxLink.ThrowIfError();
+                        pbxLeftLink = _resultPbxLink.Result;
+                    }
+
+                    CContact[] users = CContext.Controllers.Contacts.GetByDomain(domain.Guid, true);
+                    if (users == null)
+                        throw new CTwsException("Erreur d'enregistrement du User");
+
+                    // The AD LDAP directory of the domain must already exist. Its Guid ties the
+                    // user's directory entry and the phone key together, so a missing directory
+                    // aborts the save before the user is touched.
+                    string directoryGuid = CContext.Database.Queryable<CDirectory>().Where(d => d.DomainGuid == domain.Guid && (int)d.ServerType == (int)EDirectoryServerType.AdLdap).Select(d => d.Guid).FirstOrDefault();
+                    if (directoryGuid == null)
+                        throw new CTwsException("Error SaveConfigStandalone : directory guid not found");
+
+                    // Only the first user of the domain is maintained. A save rewrites that user
+                    // rather than adding a new one.
+                    user = users.Length > 0 ? users[0] : new CContact();
+                    user.Lastname = config.Username;
+                    user.Type = EContactType.USER;
+                    user.DomainGuid = domain.Guid;
+
+                    // Collections and sub-objects may be missing on a newly created or loaded
+                    // contact. They are created here so the assignments below cannot hit null.
+                    if (user.UserInfos == null) user.UserInfos = new CUserInfos();
+                    if (user.DirectoryInfos == null) user.DirectoryInfos = new CDirectoryInfos();
+                    if (user.Phones == null) user.Phones = new List<CContactInfo>();
+                    if (user.Devices == null) user.Devices = new List<CDevice>();
+
+                    user.DirectoryInfos.DirectoryGuid = directoryGuid;
+                    user.UserInfos.Enabled = true;
+                    user.UserInfos.Username = config.Username;
+
+                    // Only the first device is edited. A new device gets a lowercase Guid at once,
+                    // so it has an identity before the user is saved.
+                    device = null;
+                    if (user.Devices.Count > 0)
+                        device = user.Devices[0];
+                    else
+                    {
+                        device = new CDevice();
+                        device.Guid = Guid.NewGuid().ToString().ToLower();
+                        user.Devices.Add(device);
+                    }
+
+                    device.Number = config.PhoneNumber;
+                    device.Pass = config.PhonePassword;
+                    device.Cco = 3;
+                    device.PbxDomain = config.PbxDomain;
+                    if (!config.IsSoftPhone)
+                        device.PbxLinkGuid = config.PbxType == EPbxType.NeoTwsTelephonySelfContained ? pbxRightLink.Guid : pbxLeftLink.Guid;
+                    if (config.IsSoftPhone)
+                        device.Protocole = EProtocol.SIP;
+                    else
+                        device.Protocole = config.PbxType == EPbxType.NeoTwsTelephonySelfContained ? EProtocol.CSTA : EProtocol.CTI;
+                    device.MediaProtocole = EMediaProtocol.RTP;
+                    if (config.IsSoftPhone)
+                        device.Type = EDeviceType.SimpleSoftPhone;
+                    else
+                        device.Type = EDeviceType.Phone;
+                    device.DomainGuid = domain.Guid;
+                    device.Ip = config.Ip;
+                    if (config.IsSoftPhone)
+                    {
+                        // A new SIP configuration replaces any earlier one, so settings not set
+                        // below do not carry over from a previous save.
+                        device.SipConfiguration = new CSipConfiguration();
+                        device.SipConfiguration.DtmfMethod = config.ModeDTMF;
+                        device.SipConfiguration.ExpireInterval = 120;
+                        device.SipConfiguration.IsMonitoredByServer = false;
+
+                        if (config.UseTLS)
+                        {
+                            device.SipConfiguration.MediaTransport = EMediaTransport.SRTP;
+                            device.SipConfiguration.SipTransport = ESipTransport.TLS;
+                            if (config.PortProxySip == "5061")
+                                device.SipConfiguration.ProxyPort = 5061;
+                        }
+                        else
+                        {
+                            device.SipConfiguration.MediaTransport = EMediaTransport.RTP;
+                            device.SipConfiguration.SipTransport = ESipTransport.UDP;
+                        }
+                        device.SipConfiguration.Password = config.UserPasswordSip;
+                        device.SipConfiguration.Proxy = config.ProxySip;
+                        // int.Parse throws when PortProxySip is null, empty or not numeric. The
+                        // exception is caught below, so the call returns an error message instead
+                        // of a configuration. Anything already saved inside the lock stays saved.
+                        device.SipConfiguration.ProxyPort = int.Parse(config.PortProxySip);
+                        device.SipConfiguration.Realm = config.Realm;
+                        device.SipConfiguration.Stun = config.ServerSTUN;
+                        device.SipConfiguration.Username = config.UserSip;
+
+                        if (config.UseVideo)
+                        {
+                            List<EVideoCodec> vCodecs = new List<EVideoCodec>();
+                            vCodecs.Add(EVideoCodec.MP4V_ES);
+                            device.SipConfiguration.VideoCodec = vCodecs.ToArray();
+                        }
+                        else
+                            device.SipConfiguration.VideoCodec = null;
+
+                        List<ECodec> aCodecs = new List<ECodec>();
+                        aCodecs.Add(ECodec.PCMU);
+                        aCodecs.Add(ECodec.PCMA);
+                        // G729 is inserted at the front, giving order G729, PCMU, PCMA. Without it
+                        // the order is PCMU, PCMA.
+                        if (config.UseG729)
+                            aCodecs.Insert(0, ECodec.G729);
+
+                        device.SipConfiguration.AudioCodec = aCodecs.ToArray();
+                    }
+
+                    // The phone list is rebuilt with a single entry. Its key is "PHN" followed by
+                    // the directory Guid, so repeated saves never pile up numbers.
+                    user.Phones.Clear();
+                    user.Phones.Add(new CContactInfo()
+                    {
+                        Key = "PHN" + directoryGuid,
+                        Label = "Local",
+                        Type = EContactInfoType.TEL,
+                        Value = config.PhoneNumber
+                    });
+
+                    CResult<CContact> resultUser = CContext.Controllers.Contacts.Save(user, true);
+                    resultUser.ThrowIfError();
+                    // The saved user replaces the local copy, so the Guid used for parameters and
+                    // authorizations is the stored one, even for a new user.
+                    user = resultUser.Result;
+
+                    // The directories are read after the user is saved. A null array aborts the
+                    // rest, while an empty one means every directory is made from a template.
+                    CDirectory[] directories = GetDirectoriesByDomain(domain.Guid);
+                    pbxLdap = null;
+                    dbLDAP = null;
+                    dbManager = null;
+
+                    if (directories == null)
+                        throw new CTwsException("SaveConfigStandalone : No directories");
+
+                    if (config.PbxType == EPbxType.NeoTwsTelephonySelfContained)
+                    {
+                        pbxLdap = directories.Where(dir => dir.ServerType == EDirectoryServerType.PbxLdap).FirstOrDefault();
+                        if (pbxLdap == null)
+                            pbxLdap = CTools.CopyObject<CDirectory, CDirectory>(CContext.Controllers.Contacts.GetDiretoryTemplate(EDirectoryServerType.PbxLdap));
+
+                        pbxLdap.Type = EDirectoryType.PBX;
+                        pbxLdap.Host = config.PbxIp;
+                        pbxLdap.DomainGuid = domain.Guid;
+                        pbxLdap.Fields.Picture = string.Empty;
+                        pbxLdap.Password = config.PbxDirectoryPassword;
+
+                        CResult<CDirectory> resultPbxLdap = SaveDirectory(pbxLdap);
+                        resultPbxLdap.ThrowIfError();
+                        pbxLdap = resultPbxLdap.Result;
+
+                        dbLDAP = directories.Where(dir => dir.Type == EDirectoryType.DB && dir.ServerType == EDirectoryServerType.DbLdap).FirstOrDefault();
+                        if (dbLDAP == null)
+                            dbLDAP = CTools.CopyObject<CDirectory, CDirectory>(CContext.Controllers.Contacts.GetDiretoryTemplate(EDirectoryServerType.DbLdap));
+
+                        dbLDAP.Type = EDirectoryType.PBX;
+                        dbLDAP.Host = config.PbxIp;
+                        dbLDAP.DomainGuid = domain.Guid;
+                        dbLDAP.Password = config.PbxDirectoryPassword;
+
+                        CResult<CDirectory> resultDbLDAP = SaveDirectory(dbLDAP);
+                        resultDbLDAP.ThrowIfError();
+                        dbLDAP = resultDbLDAP.Result;
+                    }
+
+                    // The user directory is written for every PBX type, so dbManager is never null
+                    // when authorizations are built.
+                    dbManager = directories.Where(dir => dir.Type == EDirectoryType.DB && dir.ServerType == EDirectoryServerType.NeoTwsUser).FirstOrDefault();
+                    if (dbManager == null)
+                        dbManager = CTools.CopyObject<CDirectory, CDirectory>(CContext.Controllers.Contacts.GetDiretoryTemplate(EDirectoryServerType.NeoTwsUser));
+                    dbManager.Type = EDirectoryType.INTERDOMAIN;
+                    dbManager.DomainGuid = domain.Guid;
+
+                    CResult<CDirectory> _resultDbManager = SaveDirectory(dbManager);
+                    _resultDbManager.ThrowIfError();
+                    dbManager = _resultDbManager.Result;
+
+                    // Event viewer is matched by ServerType NeoTws, but it is then saved with
+                    // ServerType XDds.
+                    CDirectory eventViewer = directories.Where(dir => dir.Type == EDirectoryType.DB && dir.ServerType == EDirectoryServerType.NeoTws).FirstOrDefault();
+                    if (eventViewer == null)
+                        eventViewer = new CDirectory();
+                    eventViewer.Name = "Event viewer";
+                    eventViewer.ServerType = EDirectoryServerType.XDds;
+                    eventViewer.Type = EDirectoryType.INTERDOMAIN;
+                    eventViewer.DomainGuid = domain.Guid;
+
+                    CResult<CDirectory> _resultEventViewer = SaveDirectory(eventViewer);
+                    _resultEventViewer.ThrowIfError();
+                    eventViewer = _resultEventViewer.Result;
+
+                    // Save UserInfo
+                    CContext.Controllers.Parameters.SetValueForInstall<bool>("ActivateTracePdu", config.IsActivateTracePdu);
+                    CContext.Controllers.Parameters.SetValueForInstall<bool>("ActivateTrace", config.IsActivateTracePdu);
+                    CContext.Controllers.Parameters.SetValueForUser("CommandRef", user.Guid, config.CommandRef);
+                    CContext.Controllers.Parameters.SetValueForUser("DayLeft", user.Guid, config.DayLeft);
+                    CContext.Controllers.Parameters.SetValueForUser("IsAutoSyncOutlook", user.Guid, config.IsAutoSyncOutlook);
+                    CContext.Controllers.Parameters.SetValueForUser("IsManualSyncOutlook", user.Guid, config.IsManualSyncOutlook);
+                    CContext.Controllers.Parameters.SetValueForUser("LicenseId", user.Guid, config.LicenseId);
+                    CContext.Controllers.Parameters.SetValueForUser("SerialNumber", user.Guid, config.SerialNumber);
+                    CContext.Controllers.Parameters.SetValueForUser("UtilisationType", user.Guid, config.UtilisationType);
+                    CContext.Controllers.Parameters.SetValueForUser("IsAutoConnect", user.Guid, config.IsAutoConnect);
+                    // These two values reset the first-run state on every save.
+                    CContext.Controllers.Parameters.SetValueForUser("IsFirstOpening", user.Guid, false);
+                    CContext.Controllers.Parameters.SetValueForUser("LastDocumentUsedOpened", user.Guid, "");
+                    // For SkypeForBusiness, manual Outlook sync is forced off. This overwrites the
+                    // value stored just above.
+                    if (config.PbxType == EPbxType.SkypeForBusiness)
+                        CContext.Controllers.Parameters.SetValueForUser("IsManualSyncOutlook", user.Guid, false);
+
+                    // Set Authorization SIMPLE
+                    List<CAuthorization> authorizations = new List<CAuthorization>();
+
+                    // Callog
+                    CAuthorization callogAuth = new CAuthorization();
+                    // Every user gets access to the CAL application, whatever the PBX type.
+                    callogAuth.GuidWhat = CTwsApplicationsGuids.CAL;
+                    callogAuth.GuidWhatType = EGuidType.APPLICATION;
+                    callogAuth.GuidWho = user.Guid;
+                    callogAuth.GuidWhoType = EGuidType.USER;
+                    callogAuth.GuidWhoDomainGuid = domain.Guid;
+                    authorizations.Add(callogAuth);
+
+                    //  LDAP PBX
+                    if (pbxLdap != null)
+                    {
+                        CAuthorization pbxLdapAuth = new CAuthorization();
+                        pbxLdapAuth.GuidWhat = pbxLdap.Guid;
+                        pbxLdapAuth.GuidWhatType = EGuidType.DB;
+                        pbxLdapAuth.GuidWhatDomainGuid = domain.Guid;
+                        pbxLdapAuth.GuidWho = user.Guid;
+                        pbxLdapAuth.GuidWhoType = EGuidType.USER;
+                        pbxLdapAuth.GuidWhoDomainGuid = domain.Guid;
+                        authorizations.Add(pbxLdapAuth);
+                    }
+
+                    if (dbLDAP != null)
+                    {
+                        CAuthorization dbLdapAuth = new CAuthorization();
+                        dbLdapAuth.GuidWhat = dbLDAP.Guid;
+                        dbLdapAuth.GuidWhatType = EGuidType.DB;
+                        dbLdapAuth.GuidWhatDomainGuid = domain.Guid;
+                        dbLdapAuth.GuidWho = user.Guid;
+                        dbLdapAuth.GuidWhoType = EGuidType.USER;
+                        dbLdapAuth.GuidWhoDomainGuid = domain.Guid;
+                        authorizations.Add(dbLdapAuth);
+                    }
+
+                    if (dbManager != null)
+                    {
+                        CAuthorization dbManagerAuth = new CAuthorization();
+                        dbManagerAuth.GuidWhat = dbManager.Guid;
+                        dbManagerAuth.GuidWhatType = EGuidType.DB;
+                        dbManagerAuth.GuidWhatDomainGuid = domain.Guid;
+                        dbManagerAuth.GuidWho = user.Guid;
+                        dbManagerAuth.GuidWhoType = EGuidType.USER;
+                        dbManagerAuth.GuidWhoDomainGuid = domain.Guid;
+                        authorizations.Add(dbManagerAuth);
+                    }
+
+                    // Event viewer
+                    if (eventViewer != null)
+                    {
+                        CAuthorization eventViewerAuth = new CAuthorization();
+                        eventViewerAuth.GuidWhat = eventViewer.Guid;
+                        eventViewerAuth.GuidWhatType = EGuidType.DB;
+                        eventViewerAuth.GuidWhatDomainGuid = domain.Guid;
+                        eventViewerAuth.GuidWho = user.Guid;
+                        eventViewerAuth.GuidWhoType = EGuidType.USER;
+                        eventViewerAuth.GuidWhoDomainGuid = domain.Guid;
+                        authorizations.Add(eventViewerAuth);
+                    }
+
+                    // These two lookups are not limited to the current domain. The first matching
+                    // LDAP directory anywhere is granted, and a null Guid simply skips its grant.
+                    string pbxLdapDbGuid = CContext.Database.Queryable<CDirectory>().Where(d => (int)d.ServerType == (int)EDirectoryServerType.Ldap && (int)d.Type == (int)EDirectoryType.INTERDOMAIN).Select(d => d.Guid).FirstOrDefault();
+                    string adLdapDbGuid = CContext.Database.Queryable<CDirectory>().Where(d => (int)d.ServerType == (int)EDirectoryServerType.Ldap && (int)d.Type == (int)EDirectoryType.PBX).Select(d => d.Guid).FirstOrDefault();
+
+                    if (pbxLdapDbGuid != null)
+                    {
+                        CAuthorization pbxldapDbAuth = new CAuthorization();
+                        pbxldapDbAuth.GuidWhat = pbxLdapDbGuid;
+                        pbxldapDbAuth.GuidWhatType = EGuidType.DB;
+                        pbxldapDbAuth.GuidWhatDomainGuid = domain.Guid;
+                        pbxldapDbAuth.GuidWho = user.Guid;
+                        pbxldapDbAuth.GuidWhoType = EGuidType.USER;
+                        pbxldapDbAuth.GuidWhoDomainGuid = domain.Guid;
+                        authorizations.Add(pbxldapDbAuth);
+                    }
+
+                    if (adLdapDbGuid != null)
+                    {
+                        CAuthorization adLdapManagerAuth = new CAuthorization();
+                        adLdapManagerAuth.GuidWhat = adLdapDbGuid;
+                        adLdapManagerAuth.GuidWhatType = EGuidType.DB;
+                        adLdapManagerAuth.GuidWhatDomainGuid = domain.Guid;
+                        adLdapManagerAuth.GuidWho = user.Guid;
+                        adLdapManagerAuth.GuidWhoType = EGuidType.USER;
+                        adLdapManagerAuth.GuidWhoDomainGuid = domain.Guid;
+                        authorizations.Add(adLdapManagerAuth);
+                    }
+
+                    // All grants are submitted in one call after every directory has been saved,
+                    // so each Guid refers to a stored row.
+                    CContext.Controllers.Authorizations.AddAuthorizations(authorizations.ToArray(), true);
+                }
+
+                // The returned configuration is read back from storage rather than echoed from the
+                // input.
+                result.Result = GetConfigStandalone();
+            }
+            catch (Exception ex)
+            {
+                CLogger.Error(ex);
+                result.ErrorMessage = ex.Message;
+            }
+            return result;
+        }
+
+        #endregion //Public Methods
+    }
+}
