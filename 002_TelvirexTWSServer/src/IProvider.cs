@@ -1,6 +1,6 @@
 namespace Telvirex.TWS.Server
 {
-    public interface IProvider : Telvirex.TWS.GenericClass.IGenericProvider
+    public partial interface IProvider : Telvirex.TWS.GenericClass.IGenericProvider
     {
         /// <summary>
         /// Key identifying this provider; typed as object, so callers must know the concrete key

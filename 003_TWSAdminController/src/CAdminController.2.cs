@@ -13,6 +13,140 @@ namespace TWS_AdminController
 {
     public partial class CAdminController : IAdminController
     {
+        #region Companies
+
+        public CCompany[] GetCompanies()
+        {
+            CCompany[] result = null;
+
+            try
+            {
+                result = CContext.Database.Queryable<CCompany>().ToArray();
+            }
+            catch (Exception ex)
+            {
+                CLogger.Error(ex);
+            }
+
+            return result;
+        }
+
+        public CResult<CCompany> SaveCompany(CCompany company)
+        {
+            CResult<CCompany> result = new CResult<CCompany>();
+
+            try
+            {
+                result = CContext.Database.Save(company);
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.Message;
+
+                CLogger.Error(ex);
+            }
+
+            return result;
+        }
+
+        #endregion Companies
+
+        #region Domains
+
+        public CDomain[] GetDomainsByCompany(string guidCompany)
+        {
+            CDomain[] result = null;
+
+            try
+            {
+                result = CContext.Database.Queryable<CDomain>().Where(d => d.CompanyGuid == guidCompany).ToArray();
+            }
+            catch (Exception ex)
+            {
+                CLogger.Error(ex);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// A domain saved for the first time also gets its default dialing plan, made from these
+        /// values, and its AD LDAP directory.
+        /// </summary>
+        public CResult<CDomain> SaveDomain(CDomain domain, int internalLength, string localCountryPrefix, string externalPrefix, string internationalPrefix)
+        {
+            CResult<CDomain> result = new CResult<CDomain>();
+
+            try
+            {
+                bool isNew = string.IsNullOrEmpty(domain.Guid);
+
+                result = CContext.Database.Save(domain);
+
+                if (isNew)
+                {
+                    CContext.Controllers.DialingPlan.CreateDefault(domain.Guid, internalLength, localCountryPrefix, externalPrefix, internationalPrefix).ThrowIfError();
+
+                    CDirectory adLdap = CContext.Controllers.Contacts.GetDiretoryTemplate(EDirectoryServerType.AdLdap);
+                    adLdap.DomainGuid = domain.Guid;
+                    SaveDirectory(adLdap).ThrowIfError();
+                }
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.Message;
+
+                CLogger.Error(ex);
+            }
+
+            return result;
+        }
+
+        #endregion Domains
+
+        #region Directories
+
+        public CDirectory[] GetDirectoriesByDomain(string guidDomain)
+        {
+            CDirectory[] result = null;
+
+            try
+            {
+                result = CContext.Database.Queryable<CDirectory>().Where(d => d.DomainGuid == guidDomain).ToArray();
+            }
+            catch (Exception ex)
+            {
+                CLogger.Error(ex);
+            }
+
+            return result;
+        }
+
+        public CResult<CDirectory> SaveDirectory(CDirectory directory)
+        {
+            CResult<CDirectory> result = new CResult<CDirectory>();
+
+            try
+            {
+                if (string.IsNullOrEmpty(directory.DomainGuid))
+                {
+                    throw new CTwsException("Domain Guid must not be empty when saving directory!");
+                }
+
+                result = CContext.Database.Save(directory);
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.Message;
+
+                CLogger.Error(ex);
+            }
+
+            return result;
+        }
+
+        #endregion Directories
+
         #region Scripts
 
         /// <summary>
@@ -254,6 +388,56 @@ namespace TWS_AdminController
 
         #endregion Intercom Groups
 
+        #region Bound Groups
+
+        /// <summary>
+        /// One bound group a bound object: saving again updates the same row.
+        /// </summary>
+        public CResult SaveBoundGroup(string guid, EGuidType type, string name, string guidDomain)
+        {
+            CResult result = new CResult();
+
+            try
+            {
+                CBoundGroup boundGroup = CContext.Database.Queryable<CBoundGroup>().FirstOrDefault(b => b.BoundGuid == guid && b.BoundType == type)
+                    ?? new CBoundGroup() { BoundGuid = guid, BoundType = type };
+                boundGroup.Name = name;
+                boundGroup.DomainGuid = guidDomain;
+
+                result = CContext.Database.Save(boundGroup);
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.Message;
+
+                CLogger.Error(ex);
+            }
+
+            return result;
+        }
+
+        public CResult DeleteBoundGroups(string[] guids, EGuidType type)
+        {
+            CResult result = new CResult();
+
+            try
+            {
+                string[] guidsBoundGroups = CContext.Database.Queryable<CBoundGroup>().Where(b => b.BoundType == type && guids.Contains(b.BoundGuid)).Select(b => b.Guid).ToArray();
+
+                result = CContext.Database.Delete<CBoundGroup>(guidsBoundGroups);
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.Message;
+
+                CLogger.Error(ex);
+            }
+
+            return result;
+        }
+
+        #endregion Bound Groups
+
         #region Mail Servers
 
         public CMailServer[] GetMailServersByDomain(string guidDomain)
@@ -408,6 +592,29 @@ namespace TWS_AdminController
             }
             catch (Exception ex)
             {
+                CLogger.Error(ex);
+            }
+
+            return result;
+        }
+
+        public CResult<CPbxLink> SavePbxLink(CPbxLink pbxLink)
+        {
+            CResult<CPbxLink> result = new CResult<CPbxLink>();
+
+            try
+            {
+                if (string.IsNullOrEmpty(pbxLink.DomainGuid))
+                {
+                    throw new CTwsException("Domain Guid must not be empty when saving pbx link!");
+                }
+
+                result = CContext.Database.Save(pbxLink);
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.Message;
+
                 CLogger.Error(ex);
             }
 

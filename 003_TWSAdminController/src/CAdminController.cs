@@ -18,6 +18,12 @@ namespace TWS_AdminController
     public partial class CAdminController : IAdminController
 
     {
+        #region Private Fields
+
+        private readonly object _lockObject = new object();
+
+        #endregion //Private Fields
+
         #region Public Methods
         public CResult<CConfigStandalone> SaveConfigStandalone(CConfigStandalone config)
         {
@@ -491,6 +497,106 @@ namespace TWS_AdminController
             return result;
         }
 
+        /// <summary>
+        /// The installation that SaveConfigStandalone stored, read back: the first company, its first
+        /// domain and that domain's first user and device. Null when nothing is configured yet, or
+        /// when a read fails (logged).
+        /// </summary>
+        public CConfigStandalone GetConfigStandalone()
+        {
+            try
+            {
+                CCompany company = GetCompanies().FirstOrDefault();
+                CDomain domain = company == null ? null : GetDomainsByCompany(company.Guid).FirstOrDefault();
+                CContact user = domain == null ? null : CContext.Controllers.Contacts.GetByDomain(domain.Guid, true).FirstOrDefault();
+                if (user == null || user.Devices == null || user.Devices.Count == 0)
+                    return null;
+
+                CDevice device = user.Devices[0];
+                CDialingPlan dialingPlan = CContext.Controllers.DialingPlan.GetByDomain(domain.Guid);
+                CPbxLink[] pbxLinks = GetPbxLinksByDomain(domain.Guid);
+                CDirectory pbxLdap = GetDirectoriesByDomain(domain.Guid).FirstOrDefault(dir => dir.ServerType == EDirectoryServerType.PbxLdap);
+
+                CConfigStandalone config = new CConfigStandalone();
+                config.InternalLength = dialingPlan.InternalLength;
+                config.LocalCountryPrefix = dialingPlan.LocalCountryPrefix;
+                config.ExternalPrefix = dialingPlan.ExternalPrefix;
+                config.InternationalPrefix = dialingPlan.InternationalPrefix;
+                config.DialingPlanRules = dialingPlan.DialingPlanRules;
+
+                config.IsSoftPhone = device.Protocole == EProtocol.SIP;
+                config.Username = user.UserInfos.Username;
+                config.PhoneNumber = device.Number;
+                config.PhonePassword = device.Pass;
+                config.Ip = device.Ip;
+                config.PbxDomain = device.PbxDomain;
+                if (pbxLdap != null)
+                    config.PbxDirectoryPassword = pbxLdap.Password;
+
+                // A desk phone's device link is "1" on the self-contained PBX and "0" otherwise;
+                // only "0" holds the credentials. A softphone has no link, so its PBX type is the
+                // stored variant.
+                CPbxLink deviceLink = config.IsSoftPhone ? null : pbxLinks.FirstOrDefault(pbx => pbx.Guid == device.PbxLinkGuid);
+                CPbxLink pbxLeftLink = pbxLinks.FirstOrDefault(pbx => pbx.SiteGrappe == "0");
+                if (deviceLink != null)
+                {
+                    config.PbxType = deviceLink.PbxType;
+                    config.PbxIp = deviceLink.Ip;
+                    config.PbxPort = deviceLink.Port;
+                }
+                else
+                    config.PbxType = (EPbxType)Enum.Parse(typeof(EPbxType), CContext.Controllers.Parameters.GetValue("TwsVariant", ETwsVariant.NeoTwsTelephony).ToString());
+                if (!config.IsSoftPhone && pbxLeftLink != null)
+                {
+                    config.PbxUser = pbxLeftLink.Username;
+                    config.PbxPassword = pbxLeftLink.Password;
+                }
+
+                if (config.IsSoftPhone && device.SipConfiguration != null)
+                {
+                    CSipConfiguration sip = device.SipConfiguration;
+                    config.ModeDTMF = sip.DtmfMethod;
+                    config.UseTLS = sip.SipTransport == ESipTransport.TLS;
+                    config.ProxySip = sip.Proxy;
+                    config.PortProxySip = sip.ProxyPort.ToString();
+                    config.Realm = sip.Realm;
+                    config.ServerSTUN = sip.Stun;
+                    config.UserSip = sip.Username;
+                    config.UserPasswordSip = sip.Password;
+                    config.UseG729 = sip.AudioCodec != null && sip.AudioCodec.Contains(ECodec.G729);
+                    config.UseVideo = sip.VideoCodec != null && sip.VideoCodec.Length > 0;
+                }
+
+                config.IsActivateTracePdu = CContext.Controllers.Parameters.GetValue("ActivateTracePdu", false);
+                config.CommandRef = CContext.Controllers.Parameters.GetValue<string>("CommandRef", null, user.Guid);
+                config.DayLeft = CContext.Controllers.Parameters.GetValue("DayLeft", 0, user.Guid);
+                config.IsAutoSyncOutlook = CContext.Controllers.Parameters.GetValue("IsAutoSyncOutlook", false, user.Guid);
+                config.IsManualSyncOutlook = CContext.Controllers.Parameters.GetValue("IsManualSyncOutlook", false, user.Guid);
+                config.LicenseId = CContext.Controllers.Parameters.GetValue<string>("LicenseId", null, user.Guid);
+                config.SerialNumber = CContext.Controllers.Parameters.GetValue<string>("SerialNumber", null, user.Guid);
+                config.UtilisationType = CContext.Controllers.Parameters.GetValue<string>("UtilisationType", null, user.Guid);
+                config.IsAutoConnect = CContext.Controllers.Parameters.GetValue("IsAutoConnect", false, user.Guid);
+                return config;
+            }
+            catch (Exception ex)
+            {
+                CLogger.Error(ex);
+                return null;
+            }
+        }
+
         #endregion //Public Methods
+
+        #region Private Methods
+
+        /// <summary>
+        /// Stores the variant the server runs as the install parameter "TwsVariant".
+        /// </summary>
+        private void InitDefaultData(ETwsVariant variant)
+        {
+            CContext.Controllers.Parameters.SetValueForInstall("TwsVariant", variant);
+        }
+
+        #endregion //Private Methods
     }
 }

@@ -7,7 +7,7 @@ namespace Telvirex.TWS.Server
     /// <summary>
     /// Interface IProvider_VTI
     /// </summary>
-    public interface IProvider : Telvirex.TWS.GenericClass.IGenericProvider
+    public partial interface IProvider : Telvirex.TWS.GenericClass.IGenericProvider
     {
         String m_szSiteGrappe { set; get; }
     }

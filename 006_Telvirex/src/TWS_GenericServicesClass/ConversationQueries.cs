@@ -2,9 +2,6 @@ using TWS_Constants;
 using TWS_Interfaces;
 using System.ServiceModel;
 using TWS_Context;
-using TWS_Sockets;
-
-using Independentsoft.Sip;
 
 using TWS_Logger;
 using Telvirex.TWS.GenericClass;

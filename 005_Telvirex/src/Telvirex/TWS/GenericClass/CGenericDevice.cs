@@ -1,0 +1,9 @@
+namespace Telvirex.TWS.GenericClass
+{
+	/// <summary>
+	/// A device that takes part in a call.
+	/// </summary>
+	public class CGenericDevice
+	{
+	}
+}
