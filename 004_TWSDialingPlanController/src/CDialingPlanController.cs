@@ -244,11 +244,12 @@ namespace TWS_DialingPlanController
 				}
 
 				// The outbound fallback runs only when no rule matched. The order of its steps
-				// matters: the trunk form is rewritten first, then the international plus
-				// local-country prefix is stripped, then ExternalPrefix is prepended.
+				// matters: the trunk form is rewritten first into the international form, then the
+				// international plus local-country prefix is stripped, then ExternalPrefix is
+				// prepended.
 				if (type == EDialingPlanRuleType.ANSBillingReplace && direction == EDialingPlanRuleDirection.Out && !wasChanged && resNum.Length > dialPlan.InternalLength)
 				{
-					resNum = Regex.Replace(resNum, @"^8([0-9]{10})$", dialPlan.InternationalPrefix);
+					resNum = Regex.Replace(resNum, @"^8([0-9]{10})$", dialPlan.InternationalPrefix + dialPlan.LocalCountryPrefix + "$1");
 					resNum = Regex.Replace(resNum, @"^" + dialPlan.InternationalPrefix + dialPlan.LocalCountryPrefix, "");
 					resNum = dialPlan.ExternalPrefix + resNum;
 				}
@@ -343,14 +344,14 @@ namespace TWS_DialingPlanController
 		{
 			// The changed plan is found by its Guid among cached entries, so only domains already
 			// in the cache get refreshed.
-			string strDialPlanGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
+			string strDialPlanGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp != null && dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
 			if (strDialPlanGuid != null)
 				d_dictDialingPlanByDomain[strDialPlanGuid] = GetByDomain(strDialPlanGuid, false);
 		}
 
 		private void UpdateRemoveDialingPlan(string dialPlanGuid)
 		{
-			string strDialPlanGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
+			string strDialPlanGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp != null && dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
 			if (strDialPlanGuid != null)
 				d_dictDialingPlanByDomain.Remove(strDialPlanGuid);
 		}
