@@ -163,6 +163,7 @@ namespace TWS_AdminController
                             pbxLeftLink.Port = config.PbxPort;
                         pbxLeftLink.PbxType = config.PbxType;
                         pbxLeftLink.Protocol = EProtocol.CTI;
+                        pbxLeftLink.SiteGrappe = "0";
                         // Only this link carries the PBX credentials; the "1" link is saved
                         // without them.
                         pbxLeftLink.Username = config.PbxUser;
