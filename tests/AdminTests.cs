@@ -99,6 +99,7 @@ namespace TWS.Tests
         {
             TestContext.Start();
             CAdminController admin = new CAdminController();
+            Assert.Null(admin.GetConfigStandalone());
             admin.SaveConfigStandalone(DeskPhone(EPbxType.NeoTwsTelephony));
             CConfigStandalone config = DeskPhone(EPbxType.NeoTwsTelephony);
             config.PhoneNumber = "202";

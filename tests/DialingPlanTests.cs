@@ -128,6 +128,8 @@ namespace TWS.Tests
             Assert.Equal("94951112233", plans.ResolveNumber("d1", "u1", "OutCallerId"));
             Assert.Equal("204", plans.ResolveNumber("d1", "u2", "DeviceDefCallerId"));
             Assert.Equal("555", plans.NormalizeNumberFromCallerToPbx("d1", "Vm"));
+            CContext.Controllers.Parameters.SetValueForUser("DayLeft", "u1", "many");
+            Assert.Equal(7, CContext.Controllers.Parameters.GetValue("DayLeft", 7, "u1"));
         }
 
         [Fact]
