@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using TWS_AdminController;
 using TWS_Constants;
@@ -100,7 +101,9 @@ namespace TWS.Tests
             TestContext.Start();
             CAdminController admin = new CAdminController();
             Assert.Null(admin.GetConfigStandalone());
+            Func<int[]> directoriesAndGrants = () => new[] { CContext.Database.Queryable<CDirectory>().Count(), CContext.Database.Queryable<CAuthorization>().Count() };
             admin.SaveConfigStandalone(DeskPhone(EPbxType.NeoTwsTelephony));
+            int[] stored = directoriesAndGrants();
             CConfigStandalone config = DeskPhone(EPbxType.NeoTwsTelephony);
             config.PhoneNumber = "202";
             config.PbxPort = 3001;
@@ -114,6 +117,11 @@ namespace TWS.Tests
             CContact user = CContext.Database.Queryable<CContact>().Single();
             Assert.Equal(new[] { 1, 1 }, new[] { user.Devices.Count, user.Phones.Count });
             Assert.Equal(1, CContext.Database.Queryable<CAuthorization>().Count(a => a.GuidWhat == CTwsApplicationsGuids.CAL));
+            Assert.Equal(stored, directoriesAndGrants());
+            admin.SaveConfigStandalone(DeskPhone(EPbxType.NeoTwsTelephonySelfContained));
+            stored = directoriesAndGrants();
+            admin.SaveConfigStandalone(DeskPhone(EPbxType.NeoTwsTelephonySelfContained));
+            Assert.Equal(stored, directoriesAndGrants());
 
             CConfigStandalone bad = SoftPhone();
             bad.PortProxySip = "sip";

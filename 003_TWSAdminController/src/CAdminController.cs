@@ -330,7 +330,7 @@ namespace TWS_AdminController
                         resultPbxLdap.ThrowIfError();
                         pbxLdap = resultPbxLdap.Result;
 
-                        dbLDAP = directories.Where(dir => dir.Type == EDirectoryType.DB && dir.ServerType == EDirectoryServerType.DbLdap).FirstOrDefault();
+                        dbLDAP = directories.Where(dir => dir.Type == EDirectoryType.PBX && dir.ServerType == EDirectoryServerType.DbLdap).FirstOrDefault();
                         if (dbLDAP == null)
                             dbLDAP = CTools.CopyObject<CDirectory, CDirectory>(CContext.Controllers.Contacts.GetDiretoryTemplate(EDirectoryServerType.DbLdap));
 
@@ -346,7 +346,7 @@ namespace TWS_AdminController
 
                     // The user directory is written for every PBX type, so dbManager is never null
                     // when authorizations are built.
-                    dbManager = directories.Where(dir => dir.Type == EDirectoryType.DB && dir.ServerType == EDirectoryServerType.NeoTwsUser).FirstOrDefault();
+                    dbManager = directories.Where(dir => dir.Type == EDirectoryType.INTERDOMAIN && dir.ServerType == EDirectoryServerType.NeoTwsUser).FirstOrDefault();
                     if (dbManager == null)
                         dbManager = CTools.CopyObject<CDirectory, CDirectory>(CContext.Controllers.Contacts.GetDiretoryTemplate(EDirectoryServerType.NeoTwsUser));
                     dbManager.Type = EDirectoryType.INTERDOMAIN;
@@ -356,9 +356,8 @@ namespace TWS_AdminController
                     _resultDbManager.ThrowIfError();
                     dbManager = _resultDbManager.Result;
 
-                    // Event viewer is matched by ServerType NeoTws, but it is then saved with
-                    // ServerType XDds.
-                    CDirectory eventViewer = directories.Where(dir => dir.Type == EDirectoryType.DB && dir.ServerType == EDirectoryServerType.NeoTws).FirstOrDefault();
+                    // Event viewer is matched by the Type and ServerType it is saved with below.
+                    CDirectory eventViewer = directories.Where(dir => dir.Type == EDirectoryType.INTERDOMAIN && dir.ServerType == EDirectoryServerType.XDds).FirstOrDefault();
                     if (eventViewer == null)
                         eventViewer = new CDirectory();
                     eventViewer.Name = "Event viewer";
