@@ -117,17 +117,19 @@ namespace TWS.Tests
             TestContext.Start();
             CDialingPlanController plans = (CDialingPlanController)Plans;
             SavePlan();
-            CContext.Controllers.Parameters.SetValueForUser("Vm", "d1", "555");
+            CContext.Controllers.Parameters.SetValueForUser("Vm", "d1", "84950001122");
+            CContext.Controllers.Parameters.SetValueForUser("Vm", "u2", "8 812 333 44 55");
             CContext.Controllers.Parameters.SetValueForUser("OutCallerId", "u1", "84951112233");
             CContext.Database.Save(new CContact() { Guid = "u2", Devices = new List<CDevice>() { new CDevice() { Number = "204" } } });
             CContext.Database.Save(new CToken() { UserGuid = "u3" });
 
-            Assert.Equal("555", plans.ResolveNumber("d1", "", "Vm"));
-            Assert.Equal("555", plans.ResolveVmNumber("d1", "u3", "Vm"));
+            Assert.Equal("94950001122", plans.ResolveNumber("d1", "", "Vm"));
+            Assert.Equal("94950001122", plans.ResolveNumber("d1", "u3", "Vm"));
             Assert.Equal("", plans.ResolveVmNumber("d1", "u1", "Vm"));
             Assert.Equal("94951112233", plans.ResolveNumber("d1", "u1", "OutCallerId"));
+            Assert.Equal(new[] { "94950001122", "98123334455" }, new[] { "u3", "u2" }.Select(u => plans.ResolveNumber("d1", u, "OutCallerId")));
             Assert.Equal("204", plans.ResolveNumber("d1", "u2", "DeviceDefCallerId"));
-            Assert.Equal("555", plans.NormalizeNumberFromCallerToPbx("d1", "Vm"));
+            Assert.Equal("94950001122", plans.NormalizeNumberFromCallerToPbx("d1", "Vm"));
             CContext.Controllers.Parameters.SetValueForUser("DayLeft", "u1", "many");
             Assert.Equal(7, CContext.Controllers.Parameters.GetValue("DayLeft", 7, "u1"));
         }

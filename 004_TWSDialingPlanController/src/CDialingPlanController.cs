@@ -325,7 +325,7 @@ namespace TWS_DialingPlanController
 			if (number == ETWSGlobalName.OutCallerId.ToString())
 			{
 				number = CContext.Controllers.Parameters.GetValue(ETWSGlobalName.OutCallerId.ToString(), "", guidUser);
-				number = string.IsNullOrWhiteSpace(number) ? ResolveVmNumber(guidDomain, guidUser, number) : number;
+				number = string.IsNullOrWhiteSpace(number) ? ResolveVmNumber(guidDomain, guidUser, ETWSGlobalName.Vm.ToString()) : number;
 			}
 
 			if (number == ETWSGlobalName.DeviceDefCallerId.ToString())
