@@ -31,7 +31,8 @@ namespace TWS.Tests
         [Fact]
         public void CreateDefaultLoadsTheShippedRulesAndNormalisesThroughThem()
         {
-            TestContext.Start();
+            string folder = TestContext.Start();
+            File.WriteAllText(Path.Combine(folder, "TWS", "1.xml"), "<Configuration><Out><Pattern>+1</Pattern><Value>9011</Value></Out></Configuration>");
 
             CResult<CDialingPlan> created = Plans.CreateDefault("d1", 3, "7", "9", "810");
 
@@ -42,6 +43,7 @@ namespace TWS.Tests
             Assert.Equal(new[] { plan }.Select(p => p.Guid), Plans.GetAllByDomain("d1").Select(p => p.Guid));
             Assert.Equal("984951234567", Plans.NormalizeNumberFromCallerToPbx("d1", "+7 (495) 123-45-67"));
             Assert.Equal("+74951234567", Plans.NormalizeNumberFromPbxToCaller("d1", "84951234567"));
+            Assert.Equal("9011", Plans.CreateDefault("d2", 3, "1", "9", "011").Result.DialingPlanRules.Single().Value);
         }
 
         [Fact]

@@ -343,17 +343,23 @@ namespace TWS_DialingPlanController
 		private void UpdateSaveDialingPlan(string dialPlanGuid)
 		{
 			// The changed plan is found by its Guid among cached entries, so only domains already
-			// in the cache get refreshed.
-			string strDialPlanGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp != null && dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
-			if (strDialPlanGuid != null)
-				d_dictDialingPlanByDomain[strDialPlanGuid] = GetByDomain(strDialPlanGuid, false);
+			// in the cache get refreshed. The cache is read and written under GetByDomain's lock.
+			lock (this)
+			{
+				string strDialPlanGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp != null && dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
+				if (strDialPlanGuid != null)
+					d_dictDialingPlanByDomain[strDialPlanGuid] = GetByDomain(strDialPlanGuid, false);
+			}
 		}
 
 		private void UpdateRemoveDialingPlan(string dialPlanGuid)
 		{
-			string strDialPlanGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp != null && dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
-			if (strDialPlanGuid != null)
-				d_dictDialingPlanByDomain.Remove(strDialPlanGuid);
+			lock (this)
+			{
+				string strDialPlanGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp != null && dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
+				if (strDialPlanGuid != null)
+					d_dictDialingPlanByDomain.Remove(strDialPlanGuid);
+			}
 		}
 
 		//implements IDialingPlanController
@@ -377,7 +383,11 @@ namespace TWS_DialingPlanController
 			{
 				CLogger.Error(exc);
 			}
-			return d_dictDialingPlanByDomain[guidDomain];
+			// A domain whose query failed before it was cached has no entry and gives null.
+			CDialingPlan dialPlan;
+			lock (this)
+				d_dictDialingPlanByDomain.TryGetValue(guidDomain, out dialPlan);
+			return dialPlan;
 		}
 
 		//implements IDialingPlanController
@@ -401,12 +411,12 @@ namespace TWS_DialingPlanController
 			{
 				string strConfigDir = CContext.ConfigPath + Path.DirectorySeparatorChar + "TWS" + Path.DirectorySeparatorChar;
 				string strSearchPattern1 = strConfigDir + country + ".xml";
-				string strSearchPattern2 = strConfigDir + "RU_*.xml";
+				string strSearchPattern2 = "RU_*.xml";
 				string strFilePath;
 				if (File.Exists(strSearchPattern1))
 					strFilePath = strSearchPattern1;
 				else
-					strFilePath = strSearchPattern2;
+					strFilePath = Directory.GetFiles(strConfigDir, strSearchPattern2).FirstOrDefault();
 				string strDialingPlanContent = File.ReadAllText(strFilePath);
 				// The rules file only supplies rules. The plan settings are filled in by the
 				// caller.
@@ -530,9 +540,8 @@ namespace TWS_DialingPlanController
 				dialPlan.DialingPlanRules.RemoveAll(dpr => dpr.Type == type);
 
 				dialPlan.DialingPlanRules.AddRange(lstDialRules);
-				Save(dialPlan);
-				// Returns 0 on success and -10 on any exception. The result of Save is not checked
-				// here.
+				Save(dialPlan).ThrowIfError();
+				// Returns 0 on success and -10 on any exception, a failed Save included.
 				return 0;
 			}
 			catch (Exception exc)
