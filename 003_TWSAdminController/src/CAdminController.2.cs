@@ -331,6 +331,8 @@ namespace TWS_AdminController
                 }
 
                 result = CContext.Database.Save(intercomGroup);
+				// A failed save stops here and keeps its own error in ErrorMessage.
+				result.ThrowIfError();
 
                 // The update is signalled only when Save returned a stored group.
                 if (result.Result != null)
@@ -338,8 +340,6 @@ namespace TWS_AdminController
                     CContext.Controllers.Update.SignalUpdate(EUpdateWhat.IntercomGroup, result.Result.Guid, true);
                 }
 
-				// Runs even when result.Result is null; the NullReferenceException that follows is
-				// caught below and its message lands in ErrorMessage.
 				var saveBoundGroup = SaveBoundGroup(result.Result.Guid, EGuidType.IntercomGroup, result.Result.Name, result.Result.DomainGuid);
 				// A bound group failure becomes an exception, so the returned result carries an
 				// error although the intercom group itself is already saved and signalled.
