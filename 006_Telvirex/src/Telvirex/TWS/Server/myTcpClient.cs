@@ -9,10 +9,10 @@ namespace Telvirex.TWS.Server
     {
         public myTcpClient(Socket s)
         {
-            ReceiveBufferSize = 16384;
-            SendBufferSize = 16384;
             // Получаем объект базового сокета
             Client = s;
+            ReceiveBufferSize = 16384;
+            SendBufferSize = 16384;
         }
 
         public IPEndPoint getIpEndPoint()
