@@ -185,7 +185,7 @@ namespace TWS_AdminController
                     // The AD LDAP directory of the domain must already exist. Its Guid ties the
                     // user's directory entry and the phone key together, so a missing directory
                     // aborts the save before the user is touched.
-                    string directoryGuid = CContext.Database.Queryable<CDirectory>().Where(d => d.DomainGuid == domain.Guid && (int)d.ServerType == (int)EDirectoryServerType.AdLdap).Select(d => d.Guid).FirstOrDefault();
+                    string directoryGuid = CContext.Database.Queryable<CDirectory>().Where(d => d.DomainGuid == domain.Guid && d.ServerType == EDirectoryServerType.AdLdap).Select(d => d.Guid).FirstOrDefault();
                     if (directoryGuid == null)
                         throw new CTwsException("Error SaveConfigStandalone : directory guid not found");
 
@@ -268,11 +268,7 @@ namespace TWS_AdminController
                         device.SipConfiguration.Username = config.UserSip;
 
                         if (config.UseVideo)
-                        {
-                            List<EVideoCodec> vCodecs = new List<EVideoCodec>();
-                            vCodecs.Add(EVideoCodec.MP4V_ES);
-                            device.SipConfiguration.VideoCodec = vCodecs.ToArray();
-                        }
+                            device.SipConfiguration.VideoCodec = new EVideoCodec[] { EVideoCodec.MP4V_ES };
                         else
                             device.SipConfiguration.VideoCodec = null;
 
@@ -453,8 +449,8 @@ namespace TWS_AdminController
 
                     // These two lookups are not limited to the current domain. The first matching
                     // LDAP directory anywhere is granted, and a null Guid simply skips its grant.
-                    string pbxLdapDbGuid = CContext.Database.Queryable<CDirectory>().Where(d => (int)d.ServerType == (int)EDirectoryServerType.Ldap && (int)d.Type == (int)EDirectoryType.INTERDOMAIN).Select(d => d.Guid).FirstOrDefault();
-                    string adLdapDbGuid = CContext.Database.Queryable<CDirectory>().Where(d => (int)d.ServerType == (int)EDirectoryServerType.Ldap && (int)d.Type == (int)EDirectoryType.PBX).Select(d => d.Guid).FirstOrDefault();
+                    string pbxLdapDbGuid = CContext.Database.Queryable<CDirectory>().Where(d => d.ServerType == EDirectoryServerType.Ldap && d.Type == EDirectoryType.INTERDOMAIN).Select(d => d.Guid).FirstOrDefault();
+                    string adLdapDbGuid = CContext.Database.Queryable<CDirectory>().Where(d => d.ServerType == EDirectoryServerType.Ldap && d.Type == EDirectoryType.PBX).Select(d => d.Guid).FirstOrDefault();
 
                     if (pbxLdapDbGuid != null)
                     {

@@ -340,10 +340,9 @@ namespace TWS_AdminController
                     CContext.Controllers.Update.SignalUpdate(EUpdateWhat.IntercomGroup, result.Result.Guid, true);
                 }
 
-				var saveBoundGroup = SaveBoundGroup(result.Result.Guid, EGuidType.IntercomGroup, result.Result.Name, result.Result.DomainGuid);
 				// A bound group failure becomes an exception, so the returned result carries an
 				// error although the intercom group itself is already saved and signalled.
-				saveBoundGroup.ThrowIfError();
+				SaveBoundGroup(result.Result.Guid, EGuidType.IntercomGroup, result.Result.Name, result.Result.DomainGuid).ThrowIfError();
 			}
 			catch (Exception ex)
             {
@@ -371,8 +370,7 @@ namespace TWS_AdminController
 
                 // Bound groups are removed after the signal; if this fails the intercom groups are
                 // already gone and the error is reported on the result returned from Delete.
-                var deleteBoundGroups = DeleteBoundGroups(guidsIntercomGroups, EGuidType.IntercomGroup);
-				deleteBoundGroups.ThrowIfError();
+                DeleteBoundGroups(guidsIntercomGroups, EGuidType.IntercomGroup).ThrowIfError();
 			}
 			catch (Exception ex)
             {

@@ -38,7 +38,7 @@ namespace TWS_DialingPlanController
 		{
 			// Placeholders in both pattern and value are filled from the given plan. The stored
 			// rule is left untouched.
-			CDialingPlanRule res = new CDialingPlanRule
+			return new CDialingPlanRule
 			{
 				Priority = rule.Priority,
 				Name = rule.Name,
@@ -47,7 +47,6 @@ namespace TWS_DialingPlanController
 				Value = rule.Value.Replace("#internationalPrefix#", dialingPlan.InternationalPrefix)
 					.Replace("#localPrefix#", dialingPlan.LocalCountryPrefix).Replace("#externalPrefix#", dialingPlan.ExternalPrefix)
 			};
-			return res;
 		}
 
 		//добавлено для приближенного биллинга
@@ -199,9 +198,8 @@ namespace TWS_DialingPlanController
 			string resNum = number;
 			try
 			{
-				// Only rules with the requested direction and type take part. The ToList before
-				// OrderBy materialises the query first.
-				List<CDialingPlanRule> applicableRules = (from r in dialPlan.DialingPlanRules where r.Direction == direction && r.Type == type select r).ToList().OrderBy(r => r.Priority).ToList();
+				// Only rules with the requested direction and type take part.
+				List<CDialingPlanRule> applicableRules = (from r in dialPlan.DialingPlanRules where r.Direction == direction && r.Type == type select r).OrderBy(r => r.Priority).ToList();
 				if (applicableRules != null && applicableRules.Count > 0)
 				{
 					foreach (CDialingPlanRule cdpr in applicableRules) //further number manipulations
@@ -267,7 +265,6 @@ namespace TWS_DialingPlanController
 			string resNum = number;
 			try
 			{
-				bool wasChanged = false;
 				CDialingPlan[] arrDialPlans = GetAllByDomain(guidDomain);
 				if (arrDialPlans == null || arrDialPlans.Length == 0)
 					return resNum;
@@ -286,7 +283,7 @@ namespace TWS_DialingPlanController
 				if (dialPlan == null)
 					return resNum;
 
-				resNum = GetNormalizedNumber(type, direction, dialPlan, resNum, wasChanged);
+				resNum = GetNormalizedNumber(type, direction, dialPlan, resNum, false);
 			}
 			catch (Exception ex)
 			{

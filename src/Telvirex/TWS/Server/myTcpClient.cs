@@ -19,8 +19,7 @@ namespace Telvirex.TWS.Server
         {
             // Yields null when the local endpoint is not an IPEndPoint, so callers must check
             // before use.
-            var endPoint = Client.LocalEndPoint as IPEndPoint;
-            return endPoint;
+            return Client.LocalEndPoint as IPEndPoint;
         }
 
         public String remoteEndPoint()
