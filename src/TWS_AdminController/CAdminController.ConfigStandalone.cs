@@ -43,7 +43,7 @@ namespace TWS_AdminController
                     // falls back to NeoTwsTelephony.
                     InitDefaultData(config.PbxType == EPbxType.NeoTwsTelephonySelfContained ? ETwsVariant.NeoTwsTelephonySelfContained : ETwsVariant.NeoTwsTelephony);
 
-                    CCompany _company = null;
+                    CCompany company = null;
                     CDomain domain = null;
                     CPbxLink pbxLeftLink = null, pbxRightLink = null;
                     CContact user;
@@ -58,22 +58,22 @@ namespace TWS_AdminController
 
                     // Only the first company is used; any others are ignored by this setup.
                     if (companies.Length > 0)
-                        _company = companies[0];
+                        company = companies[0];
 
-                    if (_company == null)
+                    if (company == null)
                     {
-                        _company = new CCompany();
-                        _company.Name = "Ixvaza";
+                        company = new CCompany();
+                        company.Name = "Ixvaza";
 
-                        CResult<CCompany> resultCompany = SaveCompany(_company);
+                        CResult<CCompany> resultCompany = SaveCompany(company);
                         resultCompany.ThrowIfError();
 
-                        _company = resultCompany.Result;
+                        company = resultCompany.Result;
                     }
 
                     // The domain is resolved inside the chosen company. As with companies, null
                     // aborts the save and empty creates a default domain.
-                    CDomain[] domains = GetDomainsByCompany(_company.Guid);
+                    CDomain[] domains = GetDomainsByCompany(company.Guid);
                     if (domains == null)
                         throw new CTwsException("Erreur domain SaveConfigStandalone");
 
@@ -84,7 +84,7 @@ namespace TWS_AdminController
                     {
                         domain = new CDomain();
                         domain.Name = "Ixvaza";
-                        domain.CompanyGuid = _company.Guid;
+                        domain.CompanyGuid = company.Guid;
 
                         // The dialing plan values are passed when the domain is first created, and
                         // they are written again below. That way an existing domain also picks up
@@ -111,9 +111,9 @@ namespace TWS_AdminController
                     if (config.DialingPlanRules != null)
                         dialingPlan.DialingPlanRules = config.DialingPlanRules;
 
-                    CResult<CDialingPlan> _result = CContext.Controllers.DialingPlan.Save(dialingPlan);
-                    _result.ThrowIfError();
-                    dialingPlan = _result.Result;
+                    CResult<CDialingPlan> resultDialingPlan = CContext.Controllers.DialingPlan.Save(dialingPlan);
+                    resultDialingPlan.ThrowIfError();
+                    dialingPlan = resultDialingPlan.Result;
 
                     CPbxLink[] pbxLinks;
                     // PBX links exist only for desk phones. In softphone mode both link variables
@@ -143,9 +143,9 @@ namespace TWS_AdminController
                             pbxRightLink.PbxDomain = config.PbxDomain;
                             pbxRightLink.DomainGuid = domain.Guid;
 
-                            CResult<CPbxLink> resultPbxLink = SavePbxLink(pbxRightLink);
-                            resultPbxLink.ThrowIfError();
-                            pbxRightLink = resultPbxLink.Result;
+                            CResult<CPbxLink> resultPbxRightLink = SavePbxLink(pbxRightLink);
+                            resultPbxRightLink.ThrowIfError();
+                            pbxRightLink = resultPbxRightLink.Result;
                         }
 
                         // The link on SiteGrappe "0" is always written for desk phones. It is
@@ -173,9 +173,9 @@ namespace TWS_AdminController
                         pbxLeftLink.PbxDomain = config.PbxDomain;
                         pbxLeftLink.DomainGuid = domain.Guid;
 
-                        CResult<CPbxLink> _resultPbxLink = SavePbxLink(pbxLeftLink);
-                        _resultPbxLink.ThrowIfError();
-                        pbxLeftLink = _resultPbxLink.Result;
+                        CResult<CPbxLink> resultPbxLeftLink = SavePbxLink(pbxLeftLink);
+                        resultPbxLeftLink.ThrowIfError();
+                        pbxLeftLink = resultPbxLeftLink.Result;
                     }
 
                     CContact[] users = CContext.Controllers.Contacts.GetByDomain(domain.Guid, true);
@@ -348,9 +348,9 @@ namespace TWS_AdminController
                     dbManager.Type = EDirectoryType.INTERDOMAIN;
                     dbManager.DomainGuid = domain.Guid;
 
-                    CResult<CDirectory> _resultDbManager = SaveDirectory(dbManager);
-                    _resultDbManager.ThrowIfError();
-                    dbManager = _resultDbManager.Result;
+                    CResult<CDirectory> resultDbManager = SaveDirectory(dbManager);
+                    resultDbManager.ThrowIfError();
+                    dbManager = resultDbManager.Result;
 
                     // Event viewer is matched by the Type and ServerType it is saved with below.
                     CDirectory eventViewer = directories.Where(dir => dir.Type == EDirectoryType.INTERDOMAIN && dir.ServerType == EDirectoryServerType.XDds).FirstOrDefault();
@@ -361,9 +361,9 @@ namespace TWS_AdminController
                     eventViewer.Type = EDirectoryType.INTERDOMAIN;
                     eventViewer.DomainGuid = domain.Guid;
 
-                    CResult<CDirectory> _resultEventViewer = SaveDirectory(eventViewer);
-                    _resultEventViewer.ThrowIfError();
-                    eventViewer = _resultEventViewer.Result;
+                    CResult<CDirectory> resultEventViewer = SaveDirectory(eventViewer);
+                    resultEventViewer.ThrowIfError();
+                    eventViewer = resultEventViewer.Result;
 
                     // Save UserInfo
                     CContext.Controllers.Parameters.SetValueForInstall<bool>("ActivateTracePdu", config.IsActivateTracePdu);
@@ -454,26 +454,26 @@ namespace TWS_AdminController
 
                     if (pbxLdapDbGuid != null)
                     {
-                        CAuthorization pbxldapDbAuth = new CAuthorization();
-                        pbxldapDbAuth.GuidWhat = pbxLdapDbGuid;
-                        pbxldapDbAuth.GuidWhatType = EGuidType.DB;
-                        pbxldapDbAuth.GuidWhatDomainGuid = domain.Guid;
-                        pbxldapDbAuth.GuidWho = user.Guid;
-                        pbxldapDbAuth.GuidWhoType = EGuidType.USER;
-                        pbxldapDbAuth.GuidWhoDomainGuid = domain.Guid;
-                        authorizations.Add(pbxldapDbAuth);
+                        CAuthorization pbxLdapDbAuth = new CAuthorization();
+                        pbxLdapDbAuth.GuidWhat = pbxLdapDbGuid;
+                        pbxLdapDbAuth.GuidWhatType = EGuidType.DB;
+                        pbxLdapDbAuth.GuidWhatDomainGuid = domain.Guid;
+                        pbxLdapDbAuth.GuidWho = user.Guid;
+                        pbxLdapDbAuth.GuidWhoType = EGuidType.USER;
+                        pbxLdapDbAuth.GuidWhoDomainGuid = domain.Guid;
+                        authorizations.Add(pbxLdapDbAuth);
                     }
 
                     if (adLdapDbGuid != null)
                     {
-                        CAuthorization adLdapManagerAuth = new CAuthorization();
-                        adLdapManagerAuth.GuidWhat = adLdapDbGuid;
-                        adLdapManagerAuth.GuidWhatType = EGuidType.DB;
-                        adLdapManagerAuth.GuidWhatDomainGuid = domain.Guid;
-                        adLdapManagerAuth.GuidWho = user.Guid;
-                        adLdapManagerAuth.GuidWhoType = EGuidType.USER;
-                        adLdapManagerAuth.GuidWhoDomainGuid = domain.Guid;
-                        authorizations.Add(adLdapManagerAuth);
+                        CAuthorization adLdapDbAuth = new CAuthorization();
+                        adLdapDbAuth.GuidWhat = adLdapDbGuid;
+                        adLdapDbAuth.GuidWhatType = EGuidType.DB;
+                        adLdapDbAuth.GuidWhatDomainGuid = domain.Guid;
+                        adLdapDbAuth.GuidWho = user.Guid;
+                        adLdapDbAuth.GuidWhoType = EGuidType.USER;
+                        adLdapDbAuth.GuidWhoDomainGuid = domain.Guid;
+                        authorizations.Add(adLdapDbAuth);
                     }
 
                     // All grants are submitted in one call after every directory has been saved,

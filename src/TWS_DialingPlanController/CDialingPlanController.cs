@@ -343,9 +343,9 @@ namespace TWS_DialingPlanController
 			// in the cache get refreshed. The cache is read and written under GetByDomain's lock.
 			lock (this)
 			{
-				string strDialPlanGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp != null && dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
-				if (strDialPlanGuid != null)
-					d_dictDialingPlanByDomain[strDialPlanGuid] = GetByDomain(strDialPlanGuid, false);
+				string strDomainGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp != null && dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
+				if (strDomainGuid != null)
+					d_dictDialingPlanByDomain[strDomainGuid] = GetByDomain(strDomainGuid, false);
 			}
 		}
 
@@ -353,9 +353,9 @@ namespace TWS_DialingPlanController
 		{
 			lock (this)
 			{
-				string strDialPlanGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp != null && dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
-				if (strDialPlanGuid != null)
-					d_dictDialingPlanByDomain.Remove(strDialPlanGuid);
+				string strDomainGuid = d_dictDialingPlanByDomain.Values.Where(dp => dp != null && dp.Guid == dialPlanGuid).Select(dp => dp.DomainGuid).FirstOrDefault();
+				if (strDomainGuid != null)
+					d_dictDialingPlanByDomain.Remove(strDomainGuid);
 			}
 		}
 
@@ -407,13 +407,13 @@ namespace TWS_DialingPlanController
 			try
 			{
 				string strConfigDir = CContext.ConfigPath + Path.DirectorySeparatorChar + "TWS" + Path.DirectorySeparatorChar;
-				string strSearchPattern1 = strConfigDir + country + ".xml";
-				string strSearchPattern2 = "RU_*.xml";
+				string strCountryFilePath = strConfigDir + country + ".xml";
+				string strFallbackPattern = "RU_*.xml";
 				string strFilePath;
-				if (File.Exists(strSearchPattern1))
-					strFilePath = strSearchPattern1;
+				if (File.Exists(strCountryFilePath))
+					strFilePath = strCountryFilePath;
 				else
-					strFilePath = Directory.GetFiles(strConfigDir, strSearchPattern2).FirstOrDefault();
+					strFilePath = Directory.GetFiles(strConfigDir, strFallbackPattern).FirstOrDefault();
 				string strDialingPlanContent = File.ReadAllText(strFilePath);
 				// The rules file only supplies rules. The plan settings are filled in by the
 				// caller.
